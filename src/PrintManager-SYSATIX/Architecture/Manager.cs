@@ -37,7 +37,7 @@ namespace SYSATIX.PrintManager.Architecture
 
         public void RegisterPrintableDataModelFromFile(string theModelId, IDataToPrintProvider theProvider, string theDescriptionFile, string contextId)
         {
-            MyPrintableDataSetContextManager.RegisterPrintableDataModelFromBuffer(theModelId, theProvider, theDescriptionFile, contextId);
+            MyPrintableDataSetContextManager.RegisterPrintableDataModelFromFile(theModelId, theProvider, theDescriptionFile, contextId);
         }
 
         public void RegisterPrintableDataModelFromBuffer(string theModelId, IDataToPrintProvider theProvider, string theDescriptionBuffer, string contextId)

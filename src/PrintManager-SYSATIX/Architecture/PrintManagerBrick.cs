@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Collections.Generic;
 
 using ArchitectureLayer.Architecture;
@@ -78,6 +79,8 @@ namespace SYSATIX.PrintManager.Architecture
 		protected const string _FunctionNameOnLoadContext = "OnLoadContext";
 
 		protected const string _ErrorMsgNotAValidBrickContext = "{0}-{1} : the context for this brick is not valid.";
+
+		private const string _ModelFileModuleIdTag = "{ModuleId}";
 		
 		private readonly Dictionary<string, string> userInterfacesFiles = new Dictionary<string, string>();
 
@@ -201,7 +204,7 @@ namespace SYSATIX.PrintManager.Architecture
 					Kernel.GetFullAbsoluteDataPath(null, _ContextXmlValidationSchemaName)
 			};
 
-			Tools.Xml.ValidationEventHandlerState eventHandler = new Tools.Xml.ValidationEventHandlerState
+			global::Tools.Xml.ValidationEventHandlerState eventHandler = new global::Tools.Xml.ValidationEventHandlerState
 			{
 				UserMessage = string.Format(
 					CultureInfo.InvariantCulture,
@@ -210,7 +213,7 @@ namespace SYSATIX.PrintManager.Architecture
 					_FunctionNameOnLoadContext )
 			};
 
-			XmlReader xmlReader = Tools.Xml.Reading
+			XmlReader xmlReader = global::Tools.Xml.Reading
 				.CreateXmlReader(
 					elementContext.OuterXml, 
 					true, 
@@ -246,7 +249,43 @@ namespace SYSATIX.PrintManager.Architecture
 
 		#endregion
 
+		#region Module models files
 
+		/// <summary>
+		/// Writes the model file, with each {ModuleId} replaced by the module id, to a file of the user's isolated storage,
+		/// checks that file against the model schema and returns a reader on it.
+		/// </summary>
+		/// <param name="createdFilePath">The name of the created file in the isolated storage, to give to DeleteIsolatedStorageFile.</param>
+		public XmlReader CheckAndUpdateModuleId(string moduleId, string filePath, string xmlSchemaFilePath, string msgNotSchemaConform, out string createdFilePath)
+		{
+			string updatedModel = Kernel.FilesManager.BuildStringReader(filePath).Replace(_ModelFileModuleIdTag, moduleId);
+
+			IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForAssembly();
+			createdFilePath = System.Guid.NewGuid().ToString("N") + Path.GetFileName(filePath);
+			using (StreamWriter writer = new StreamWriter(isolatedStorage.CreateFile(createdFilePath)))
+			{
+				writer.Write(updatedModel);
+			}
+
+			global::Tools.Xml.ValidationEventHandlerState validationState = new global::Tools.Xml.ValidationEventHandlerState { UserMessage = msgNotSchemaConform };
+			XmlReaderSettings settings = Kernel.FilesManager.BuildXmlReaderSettings(xmlSchemaFilePath, validationState.ValidationEventHandler);
+			settings.CloseInput = true;
+
+			// just to force validation
+			using (XmlReader checkReader = XmlReader.Create(isolatedStorage.OpenFile(createdFilePath, FileMode.Open), settings))
+			{
+				while (checkReader.Read());
+			}
+
+			return XmlReader.Create(isolatedStorage.OpenFile(createdFilePath, FileMode.Open), settings);
+		}
+
+		public void DeleteIsolatedStorageFile(string filePath)
+		{
+			IsolatedStorageFile.GetUserStoreForAssembly().DeleteFile(filePath);
+		}
+
+		#endregion
 
 	}
 }

@@ -465,6 +465,9 @@ namespace SYSATIX.PrintManager.Services {
 			PrintableDataSet printableDataSet = this.GetPrintableDataSet(modelId);
 			if (printableDataSet != null) {
 				if (printableDataSet.InHierarchy) {
+					if (printableDataSet.RegisteredRootPrintableDataGroup != null) {
+						printableDataSet.RegisteredRootPrintableDataGroup.IsSelected = false;
+					}
 					printableDataSet.RegisteredRootPrintableDataGroup = null;
 				}
 				else {
@@ -1247,6 +1250,7 @@ namespace SYSATIX.PrintManager.Services {
 			/// </summary>
 			public PrintableDataXmlLoader(ModelXmlLoaderContext myContext) :
 				base(_NodeName, myContext) {
+				this.HasChilds = true;
 				StaticReaderProvider printableDataXmlLoader =
 					new StaticReaderProvider(new PrintableDataFilterDataXmlLoader(myContext));
 				printableDataXmlLoader.NodeName = PrintableDataFilterDataXmlLoader._NodeName;

@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 
+using SYSATIX.PrintManager.Services;
 using Xunit;
 
 namespace SYSATIX.PrintManager.Tests
@@ -26,6 +28,36 @@ namespace SYSATIX.PrintManager.Tests
 			Assert.Equal("Root", Assert.Single(host.Screen.ActivatedContext.RootPrintableDataSetList).Id);
 			Assert.Equal(new[] { "A", "B" }, host.Element("Root").Childs.Select(child => child.Id));
 			Assert.Equal(new[] { "B.1" }, host.Printed());
+		}
+
+		[Fact]
+		public void HierarchyThatBreaksTheSchemaLeavesTheHierarchyBeforeItInEveryContext()
+		{
+			BrickHost host = new BrickHost();
+			host.Port.RegisterPrintableDataModelFromFile("A", host.Provider(), BrickHost.DataPath("A.xml"), "Default");
+			host.Port.SetPrintableDataHierarchy(BrickHost.DataPath("hierarchy.xml"));
+
+			Exception notValid = Assert.ThrowsAny<Exception>(() => host.Port.SetPrintableDataHierarchy(BrickHost.DataPath("hierarchy-invalid.xml")));
+
+			Assert.Contains("an error appears while loading this hierarchy file", notValid.Message);
+			Assert.Equal("Root", Assert.Single(host.Screen.ActivatedContext.RootPrintableDataSetList).Id);
+			Assert.Equal(new[] { "A", "B" }, host.Element("Root").Childs.Select(child => child.Id));
+			host.Port.RegisterPrintableDataModelFromBuffer("B", host.Provider(), BrickHost.Model("B", BrickHost.Datum("B.1")), "Other");
+			host.Port.ActivateContext("Other");
+			Assert.Equal(new[] { "A", "B" }, host.Element("Root").Childs.Select(child => child.Id));
+		}
+
+		[Fact]
+		public void ChildSetAddedBeforeItHasARootGroupHangsUnderItsParentOnceItGetsOne()
+		{
+			PrintableDataSet parent = new PrintableDataSet("Root");
+			parent.DefaultRootPrintableDataGroup = new PrintableDataGroup("Root", string.Empty, parent);
+			PrintableDataSet child = new PrintableDataSet("A");
+
+			parent.AddChild(child);
+			child.RegisteredRootPrintableDataGroup = new PrintableDataGroup("A", string.Empty, child);
+
+			Assert.Equal("A", Assert.Single(parent.RootPrintableDataElement.Childs).Id);
 		}
 
 		[Fact]

@@ -404,7 +404,7 @@ namespace SYSATIX.PrintManager.Services {
 				new string[] {
 					kernel.GetFullAbsoluteDataPath(null, _ModelDefinitionXmlValidationSchemaName)
 				};
-			XmlReader xmlReader = Reading.CreateXmlReader(descriptionFileBuffer, true, true, xmlValidationState.ValidationEventHandler, xmlValidationSchemas); ;
+			using XmlReader xmlReader = Reading.CreateXmlReader(descriptionFileBuffer, true, true, xmlValidationState.ValidationEventHandler, xmlValidationSchemas); ;
 			this.RegisterPrintableDataModel(modelId, myOwner, xmlReader, xmlValidationState);
 		}
 
@@ -514,6 +514,10 @@ namespace SYSATIX.PrintManager.Services {
 				XmlReaderSettings xmlValidationSettings = null;
 				if (this.kernel != null) {
 					xmlValidationSettings = kernel.FilesManager.BuildXmlReaderSettings(xmlValidationSchemas[0], xmlValidationState.ValidationEventHandler);
+					// validates the whole file before the hierarchy is reset
+					using (XmlReader checkReader = kernel.FilesManager.BuildXmlReader(descriptionFilePath, xmlValidationSettings)) {
+						while (checkReader.Read());
+					}
 					xmlReader = kernel.FilesManager.BuildXmlReader(descriptionFilePath, xmlValidationSettings);
 				}
 				SetPrintableDataModelHierarchy(xmlReader, xmlValidationState);
@@ -536,10 +540,16 @@ namespace SYSATIX.PrintManager.Services {
 		/// Sets the printable data model hierarchy.
 		/// </summary>
 		protected void SetPrintableDataModelHierarchy(XmlReader xmlReader, ValidationEventHandlerState xmlValidationState) {
-			ResetPrintableDataModelHierarchy();
-			if (xmlReader.ReadToFollowing(HierarchyXmlLoader._NodeName)) {
-				HierarchyXmlLoader printableDataSetHierarchyLoader = new HierarchyXmlLoader(this);
-				printableDataSetHierarchyLoader.Read(xmlReader);
+			bool isHierarchyValid = true;
+			if (xmlValidationState != null) {
+				isHierarchyValid = xmlValidationState.IsValid;
+			}
+			if (isHierarchyValid) {
+				ResetPrintableDataModelHierarchy();
+				if (xmlReader.ReadToFollowing(HierarchyXmlLoader._NodeName)) {
+					HierarchyXmlLoader printableDataSetHierarchyLoader = new HierarchyXmlLoader(this);
+					printableDataSetHierarchyLoader.Read(xmlReader);
+				}
 			}
 		}
 
@@ -601,7 +611,7 @@ namespace SYSATIX.PrintManager.Services {
 				new string[] { 
 					kernel.GetFullAbsoluteDataPath(null, _ModelsPropertiesXmlValidationSchemaName)
 				};
-			XmlReader xmlReader = Reading.CreateXmlReader(descriptionBuffer, true, true, xmlValidationState.ValidationEventHandler, xmlValidationSchemas); ;
+			using XmlReader xmlReader = Reading.CreateXmlReader(descriptionBuffer, true, true, xmlValidationState.ValidationEventHandler, xmlValidationSchemas); ;
 			this.AddPrintableDataModelProperties(xmlReader, xmlValidationState);
 		}
 

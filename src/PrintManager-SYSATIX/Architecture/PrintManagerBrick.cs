@@ -213,7 +213,7 @@ namespace SYSATIX.PrintManager.Architecture
 					_FunctionNameOnLoadContext )
 			};
 
-			XmlReader xmlReader = global::Tools.Xml.Reading
+			using XmlReader xmlReader = global::Tools.Xml.Reading
 				.CreateXmlReader(
 					elementContext.OuterXml, 
 					true, 
@@ -260,7 +260,7 @@ namespace SYSATIX.PrintManager.Architecture
 		{
 			string updatedModel = Kernel.FilesManager.BuildStringReader(filePath).Replace(_ModelFileModuleIdTag, moduleId);
 
-			IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForAssembly();
+			using IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForAssembly();
 			createdFilePath = System.Guid.NewGuid().ToString("N") + Path.GetFileName(filePath);
 			using (StreamWriter writer = new StreamWriter(isolatedStorage.CreateFile(createdFilePath)))
 			{
@@ -282,7 +282,8 @@ namespace SYSATIX.PrintManager.Architecture
 
 		public void DeleteIsolatedStorageFile(string filePath)
 		{
-			IsolatedStorageFile.GetUserStoreForAssembly().DeleteFile(filePath);
+			using IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForAssembly();
+			isolatedStorage.DeleteFile(filePath);
 		}
 
 		#endregion

@@ -150,12 +150,12 @@ namespace SYSATIX.PrintManager.Services
 
 		public void SetPrintableDataModelHierarchy( string descriptionFilePath )
 		{
-			printableDataModelsHierarchyFile = descriptionFilePath;
-
 			foreach ( PrintableDataSetContext printableDataSetContext in printableDataSetContexts.Values )
 			{
 				printableDataSetContext.SetPrintableDataModelHierarchy( descriptionFilePath );
 			}
+
+			printableDataModelsHierarchyFile = descriptionFilePath;
 		}
 
 		public void AddPrintableDataModelPropertiesFromFile( string descriptionFilePath )

@@ -245,7 +245,7 @@ namespace SYSATIX.PrintManager.Services
             set
             {
                 parent=value;
-                isLinkedToParent=true;
+                isLinkedToParent=RootPrintableDataElement!=null;
             }
         }
 

@@ -72,9 +72,9 @@ namespace SYSATIX.PrintManager.Architecture
 		[ProvidedService]
 		private const string _ContextXmlFileUserInterfacesFilesNodeName = "UserInterfacesFiles";
 
-		private const string _ContextXmlFileUserInterferfacesGUIModuleNode = "GUIModuleFiles";
+		private const string _ContextXmlFileUserInterfacesGUIModuleNode = "GUIModuleFiles";
 
-		private const string _ContextXmlFileUserInterferfacesFileViewsAttributeName = "xmlOfViews";
+		private const string _ContextXmlFileUserInterfacesFileViewsAttributeName = "xmlOfViews";
 
 		protected const string _FunctionNameOnLoadContext = "OnLoadContext";
 
@@ -108,7 +108,7 @@ namespace SYSATIX.PrintManager.Architecture
 
 				if (Kernel != null)
 				{
-					userInterfacesFilesForGuiManager = Kernel.FilesManager.BuildStringReader(userInterfacesFiles[_ContextXmlFileUserInterferfacesFileViewsAttributeName]);
+					userInterfacesFilesForGuiManager = Kernel.FilesManager.BuildStringReader(userInterfacesFiles[_ContextXmlFileUserInterfacesFileViewsAttributeName]);
 				}
 
 				// we can just use the base "id" of an architecture element instance object, instead of using the full path given by the "Path" property
@@ -125,7 +125,7 @@ namespace SYSATIX.PrintManager.Architecture
                 functionManager = Kernel.ElementsProvider.GetElement<FunctionsManagerBrick>( kernel.DomainId + @"#FunctionModule#FunctionModule.DD.UserFunctions" ) ;
             }
 
-            selectPrintableData.SeFunctionsManager( functionManager.functionsProvider ) ;
+            selectPrintableData.SetFunctionsManager( functionManager.functionsProvider ) ;
         }
 
 		protected override void LoadingData(XmlElement dataElement)
@@ -233,8 +233,8 @@ namespace SYSATIX.PrintManager.Architecture
 				IDictionary<string, IList<string>> userInterfacesFileAttributes =
 					Utilities._GetXmlNodeAttributesValues(
 						userInterfacesFilesNode, 
-						_ContextXmlFileUserInterferfacesGUIModuleNode,
-						new string[] { _ContextXmlFileUserInterferfacesFileViewsAttributeName });
+						_ContextXmlFileUserInterfacesGUIModuleNode,
+						new string[] { _ContextXmlFileUserInterfacesFileViewsAttributeName });
 
 				foreach (var userInterfacesFileAttribute in userInterfacesFileAttributes)
 				{

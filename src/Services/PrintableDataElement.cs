@@ -236,16 +236,16 @@ namespace SYSATIX.PrintManager.Services
             else if(childs.Contains(changedElement))
             {
                 bool
-                    ContainsChangedElement=selectedChilds.Contains(changedElement);
+                    containsChangedElement=selectedChilds.Contains(changedElement);
 
                 if(selectedState)
                 {
-                    if(!ContainsChangedElement)
+                    if(!containsChangedElement)
                     {
                         selectedChilds.Add(changedElement);
                     }
                 }
-                else if(ContainsChangedElement)
+                else if(containsChangedElement)
                 {
                     selectedChilds.Remove(changedElement);
                 }

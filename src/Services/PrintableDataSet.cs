@@ -6,7 +6,7 @@ namespace SYSATIX.PrintManager.Services
 {
     public class PrintableDataSet
     {
-        #region Constantrestants
+        #region Constants
 
         private const int
             _ListIndexUnitValue=1;

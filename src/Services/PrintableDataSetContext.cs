@@ -620,8 +620,8 @@ namespace SYSATIX.PrintManager.Services {
 		/// </summary>
 		protected void AddPrintableDataModelProperties(XmlReader xmlReader, ValidationEventHandlerState xmlValidationState) {
 			if (xmlReader.ReadToFollowing(PropertiesXmlLoader._NodeName)) {
-				PropertiesXmlLoader printableDataSetHierarchyLoader = new PropertiesXmlLoader();
-				PrintableDataSetsProperties printableDataSetsProperties = (PrintableDataSetsProperties)printableDataSetHierarchyLoader.Read(xmlReader);
+				PropertiesXmlLoader printableDataSetPropertiesLoader = new PropertiesXmlLoader();
+				PrintableDataSetsProperties printableDataSetsProperties = (PrintableDataSetsProperties)printableDataSetPropertiesLoader.Read(xmlReader);
 				printableDataSetsProperties.ApplyTo(this.printableDataSets);
 				this.printableDataSetsProperties.UpdateFrom(printableDataSetsProperties);
 			}
@@ -1261,11 +1261,11 @@ namespace SYSATIX.PrintManager.Services {
 			public PrintableDataXmlLoader(ModelXmlLoaderContext myContext) :
 				base(_NodeName, myContext) {
 				this.HasChilds = true;
-				StaticReaderProvider printableDataXmlLoader =
+				StaticReaderProvider printableDataFilterDataXmlLoaderProvider =
 					new StaticReaderProvider(new PrintableDataFilterDataXmlLoader(myContext));
-				printableDataXmlLoader.NodeName = PrintableDataFilterDataXmlLoader._NodeName;
-				printableDataXmlLoader.MustCheckNodeName = true;
-				this.RegisterChildReader(printableDataXmlLoader);
+				printableDataFilterDataXmlLoaderProvider.NodeName = PrintableDataFilterDataXmlLoader._NodeName;
+				printableDataFilterDataXmlLoaderProvider.MustCheckNodeName = true;
+				this.RegisterChildReader(printableDataFilterDataXmlLoaderProvider);
 			}			
 
 			/// <summary>
@@ -1650,17 +1650,17 @@ namespace SYSATIX.PrintManager.Services {
 			public PropertiesXmlLoader()
             : base(PropertiesXmlLoader._NodeName) {
             this.HasChilds = true;
-            StaticReaderProvider modelElementsXmlLoaderProvider = new StaticReaderProvider(new PropertiesModelXmlLoader(context)) {
+            StaticReaderProvider modelXmlLoaderProvider = new StaticReaderProvider(new PropertiesModelXmlLoader(context)) {
                NodeName = PropertiesModelXmlLoader._NodeName,
                MustCheckNodeName = true,
             };
-            this.RegisterChildReader(modelElementsXmlLoaderProvider);
+            this.RegisterChildReader(modelXmlLoaderProvider);
 
-            StaticReaderProvider modelXmlLoaderProvider = new StaticReaderProvider(new PropertiesModelElementsXmlLoader(context)) {
+            StaticReaderProvider modelElementsXmlLoaderProvider = new StaticReaderProvider(new PropertiesModelElementsXmlLoader(context)) {
                NodeName = PropertiesModelElementsXmlLoader._NodeName,
                MustCheckNodeName = true,
             };
-            this.RegisterChildReader(modelXmlLoaderProvider);
+            this.RegisterChildReader(modelElementsXmlLoaderProvider);
 			}
 
 			/// <summary>
@@ -1765,11 +1765,11 @@ namespace SYSATIX.PrintManager.Services {
 			public PropertiesModelElementsXmlLoader(PropertiesXmlLoaderContext myContext) :
 				base(_NodeName, myContext) {
 				this.HasChilds = true;
-				StaticReaderProvider modelElementXmlLoader =
+				StaticReaderProvider modelElementXmlLoaderProvider =
 					new StaticReaderProvider(new PropertiesModelElementXmlLoader(myContext));
-				modelElementXmlLoader.NodeName = PropertiesModelElementXmlLoader._NodeName;
-				modelElementXmlLoader.MustCheckNodeName = true;
-				this.RegisterChildReader(modelElementXmlLoader);
+				modelElementXmlLoaderProvider.NodeName = PropertiesModelElementXmlLoader._NodeName;
+				modelElementXmlLoaderProvider.MustCheckNodeName = true;
+				this.RegisterChildReader(modelElementXmlLoaderProvider);
 			}
 
 			/// <summary>

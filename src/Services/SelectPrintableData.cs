@@ -21,7 +21,7 @@ namespace SYSATIX.PrintManager.Services
 
         }
 
-        public void SeFunctionsManager(IFunctionsProvider functionsManager)
+        public void SetFunctionsManager(IFunctionsProvider functionsManager)
         {
             this.functionsManager = functionsManager;
         }

@@ -100,16 +100,16 @@ namespace SYSATIX.PrintManager.Tools
 
             int nbIds = dataIds.Count;
 
-            GetDataToPrintFunction proviParvidate;
+            GetDataToPrintFunction provider;
             string innerData;
 
             var enumerator = dataIds.Values.GetEnumerator();
             while(enumerator.MoveNext())
             {
                 PrintableData data = enumerator.Current;
-                if(datasToPrintProviders.TryGetValue(data.ProviderId, out proviParvidate))
+                if(datasToPrintProviders.TryGetValue(data.ProviderId, out provider))
                 {
-                    innerData = proviParvidate(data.Title, data.DataSourceId, data.RepresentationId, data.GetFiltersForPrint());
+                    innerData = provider(data.Title, data.DataSourceId, data.RepresentationId, data.GetFiltersForPrint());
                     xmlWriter.WriteStartElement(_GetDataToPrintReturnXmlDataToPrintElementName);
                     xmlWriter.WriteRaw(innerData);
                     xmlWriter.WriteEndElement();

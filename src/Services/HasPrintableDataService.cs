@@ -38,8 +38,7 @@ namespace SYSATIX.PrintManager.Services
 
         public override object[] AfterRun(bool interupted, params object[] arguments)
         {
-            string hasDocumentationResult=string.Format(CultureInfo.InvariantCulture, _ReturnedXmlStringFormat, hasPrintableDatas);
-            return new object[] {hasDocumentationResult};
+            return new object[] {string.Format(CultureInfo.InvariantCulture, _ReturnedXmlStringFormat, hasPrintableDatas)};
         }
 
         protected override void OnRun(params object[] arguments)

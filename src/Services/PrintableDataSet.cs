@@ -407,7 +407,7 @@ namespace SYSATIX.PrintManager.Services
                     {
                         int nbChildsFromThisSet=rootData.CustomChildsCount;
 
-                        if(childIndex==childs.Count-1)
+                        if(childIndex==childs.Count-_ListIndexUnitValue)
                         {         
                             nbChildsFromThisSet=rootData.RootElement.Childs.Count;
                         }
@@ -527,7 +527,7 @@ namespace SYSATIX.PrintManager.Services
 
         public void RemoveChilds()
         {
-            for(int child=childs.Count-1; child>=0; --child)
+            for(int child=childs.Count-_ListIndexUnitValue; child>=0; --child)
             {
                 RemoveChild(childs[child]);
             }

@@ -404,7 +404,7 @@ namespace SYSATIX.PrintManager.Services {
 				new string[] {
 					kernel.GetFullAbsoluteDataPath(null, _ModelDefinitionXmlValidationSchemaName)
 				};
-			using XmlReader xmlReader = Reading.CreateXmlReader(descriptionFileBuffer, true, true, xmlValidationState.ValidationEventHandler, xmlValidationSchemas); ;
+			using XmlReader xmlReader = Reading.CreateXmlReader(descriptionFileBuffer, true, true, xmlValidationState.ValidationEventHandler, xmlValidationSchemas);
 			this.RegisterPrintableDataModel(modelId, myOwner, xmlReader, xmlValidationState);
 		}
 
@@ -611,7 +611,7 @@ namespace SYSATIX.PrintManager.Services {
 				new string[] { 
 					kernel.GetFullAbsoluteDataPath(null, _ModelsPropertiesXmlValidationSchemaName)
 				};
-			using XmlReader xmlReader = Reading.CreateXmlReader(descriptionBuffer, true, true, xmlValidationState.ValidationEventHandler, xmlValidationSchemas); ;
+			using XmlReader xmlReader = Reading.CreateXmlReader(descriptionBuffer, true, true, xmlValidationState.ValidationEventHandler, xmlValidationSchemas);
 			this.AddPrintableDataModelProperties(xmlReader, xmlValidationState);
 		}
 

@@ -98,8 +98,6 @@ namespace SYSATIX.PrintManager.Tools
 
             XmlWriter xmlWriter = XmlWriter.Create(datasToPrintBuffer, xmlWriterSettings);
 
-            int nbIds = dataIds.Count;
-
             GetDataToPrintFunction provider;
             string innerData;
 
